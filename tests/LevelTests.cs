@@ -61,17 +61,26 @@ public class LevelTests
 	}
 
 	[Theory]
-	[InlineData ("PlaneA", "hidden: gattling | dimmed: rocket missile nuke |")]
-	[InlineData ("PlaneB", "hidden: gattling | dimmed: missile nuke |")]
-	[InlineData ("PlaneC", "hidden: gattling | dimmed: nuke |")]
-	[InlineData ("PlaneD", "hidden: gattling | dimmed: |")]
-	[InlineData ("PlaneE", "hidden: canon | dimmed: |")]
-	public void LevelStartSetsHudButtonsBomberAndClouds (string plane, string buttons)
+	[InlineData ("PlaneA", "hidden: gattling | dimmed: rocket missile nuke |", "bomb 6 rocket 0 missile 0 nuke 0")]
+	[InlineData ("PlaneB", "hidden: gattling | dimmed: missile nuke |", "bomb 8 rocket 8 missile 0 nuke 0")]
+	[InlineData ("PlaneC", "hidden: gattling | dimmed: nuke |", "bomb 10 rocket 10 missile 10 nuke 0")]
+	[InlineData ("PlaneD", "hidden: gattling | dimmed: |", "bomb 12 rocket 12 missile 12 nuke 12")]
+	[InlineData ("PlaneE", "hidden: canon | dimmed: |", "bomb 12 rocket 12 missile 12 nuke 12")]
+	public void LevelStartSetsHudButtonsCapsBomberAndClouds (string plane, string buttons, string caps)
 	{
 		Manager m = Level (plane);
 		Assert.Contains ("life 3 score 0 canon 6 gattling 20 bomb 4 rocket 0 missile 0 nuke 0 | shown: | " + buttons + " Player 1 ", Play.Status ());
 		Assert.Equal (m.spawnPlayer.transform.position, GameObject.Find ("PlayerBomber").transform.position);
 		Assert.Equal (15, GameObject.FindObjectsOfType<GameObject> ().Count (o => o.name.StartsWith ("Cloud")));
+		for (int i = 0; i < 15; i++)
+		{
+			m.AddCanon (1);
+			m.AddBomb (1);
+			m.AddRocket (1);
+			m.AddMissile (1);
+			m.AddNuke (1);
+		}
+		Assert.Contains ("canon 12 gattling 20 " + caps + " | shown: | " + buttons, Play.Status ());
 	}
 
 	[Theory]
@@ -188,23 +197,12 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void PickupsAreHeldToThePlanesCaps ()
+	public void ScoreAndLifePickupsAreCounted ()
 	{
 		Manager m = Level ("PlaneA");
-		m.AddRocket (2);
-		m.AddMissile (2);
-		m.AddNuke (2);
-		m.AddCanon (6);
-		m.AddCanon (6);
-		m.AddBomb (2);
-		m.AddBomb (2);
 		m.AddLife (1);
 		m.AddScore (30);
-		Assert.Contains ("life 4 score 30 canon 12 gattling 20 bomb 6 rocket 0 missile 0 nuke 0 ", Play.Status ());
-		Assert.Equal (30, m.GetPlayerScore ());
-		m = Level ("PlaneB");
-		m.AddRocket (2);
-		Assert.Equal ("2", m.rocketText.text);
+		Assert.Equal (("4", "30", 30), (m.lifeText.text, m.scoreText.text, m.GetPlayerScore ()));
 	}
 
 	[Fact]
