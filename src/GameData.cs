@@ -21,9 +21,10 @@ public class GameData : MonoBehaviour
 		}
 		gD = this;
 		DontDestroyOnLoad (gameObject);
-		if (File.Exists (FilePath ()))
+		string path = FilePath ();
+		if (File.Exists (path))
 		{
-			string[] lines = File.ReadAllLines (FilePath ());
+			string[] lines = File.ReadAllLines (path);
 			plane = lines [0];
 			noPlays = int.Parse (lines [1]);
 			score = int.Parse (lines [2]);
