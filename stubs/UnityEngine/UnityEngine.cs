@@ -456,7 +456,7 @@ namespace UnityEngine
 		/// </summary>
 		public static string persistentDataPath
 		{
-			get { return Directory.CreateDirectory (Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData), "Game")).FullName; }
+			get { return Directory.CreateDirectory (Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Game")).FullName; }
 		}
 
 		public static void OpenURL (string url)
