@@ -199,7 +199,7 @@ public class Manager : MonoBehaviour
 		{
 			RateTip.SetActive (true);
 		}
-		GameData.gD.noPlays = (GameData.gD.noPlays + 1);
+		GameData.gD.noPlays++;
 		GameData.gD.Save ();
 
 		// Audio sources are taken by component order, so the object must carry at least five in
